@@ -140,6 +140,7 @@ namespace IXVEVO.SCCM.HPSMInterface
                 if (response == null)
                     throw new HPSMException(e.Message);
                 string message = null;
+                using (response)
                 using (var reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
                 {
                     try
@@ -149,10 +150,10 @@ namespace IXVEVO.SCCM.HPSMInterface
                     catch (JsonException)
                     {
                     }
+                    if (string.IsNullOrEmpty(message))
+                        message = "The server answered " + (int)response.StatusCode + " " + response.StatusDescription + ".";
                 }
-                throw new HPSMException(string.IsNullOrEmpty(message)
-                    ? "The server answered " + (int)response.StatusCode + " " + response.StatusDescription + "."
-                    : message);
+                throw new HPSMException(message);
             }
         }
     }
