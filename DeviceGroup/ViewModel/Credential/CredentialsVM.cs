@@ -29,11 +29,7 @@ namespace IXVEVO.SCCM.DeviceGroup.ViewModel.Credential
         public PJLCredential PJLCredential { get; } = new PJLCredential();
         public BootLoaderCredential BootLoaderCredential { get; } = new BootLoaderCredential();
 
-        private CredentialBase[] All => new CredentialBase[]
-        {
-            SnmpV1ReadCredential, SnmpV1ReadWriteCredential, SnmpV3Credential, EWSCredential,
-            FileSystemCredential, PJLCredential, BootLoaderCredential
-        };
+        private readonly CredentialBase[] All;
 
         /// <summary>
         /// Must be built on the UI thread: loaded values are written back through its dispatcher.
@@ -41,6 +37,11 @@ namespace IXVEVO.SCCM.DeviceGroup.ViewModel.Credential
         public CredentialsVM()
         {
             _Dispatcher = Dispatcher.CurrentDispatcher;
+            All = new CredentialBase[]
+            {
+                SnmpV1ReadCredential, SnmpV1ReadWriteCredential, SnmpV3Credential, EWSCredential,
+                FileSystemCredential, PJLCredential, BootLoaderCredential
+            };
             foreach (var credential in All)
                 credential.PropertyChanged += (s, e) => OnPropertyChanged(MemberInfoGetting.GetMemberName(() => IsSaveButtonEnalbed));
         }
