@@ -71,8 +71,9 @@ namespace IXVEVO.SCCM.Setting
         /// <summary>
         /// Returns false to stop leaving the page or closing the window, and true to go on.
         /// Answering Yes saves the page, and No drops the changes. Only a dialog closed by its
-        /// system button counts as a cancel. A failed save shows an error but still returns true. A
-        /// null nodeItem, or a type not listed here, always returns true.
+        /// system button counts as a cancel. A failed save shows an error but still returns true;
+        /// when closing goes on during the save, the window is closed by then and the error shows
+        /// with no owner. A null nodeItem, or a type not listed here, always returns true.
         /// </summary>
         private async System.Threading.Tasks.Task<bool> ConfirmSaveDialog(MainViewVM nodeItem)
         {
@@ -115,7 +116,8 @@ namespace IXVEVO.SCCM.Setting
                                 if (!await emailSetting.UpdateSMTPSetting())
                                 {
                                     CommonDialog errorDlg = new CommonDialog(CommonDialog.CommonDialogType.OKONLY, "Error", emailSetting.GetLastError());
-                                    errorDlg.Owner = Window.GetWindow(this);
+                                    if (!mainVM.IsClosedWindow)
+                                        errorDlg.Owner = Window.GetWindow(this);
                                     errorDlg.ShowDialog();
                                 }
                             }
@@ -150,7 +152,8 @@ namespace IXVEVO.SCCM.Setting
                                 if (!await credentialSetting.SetGolbalCredentialSettingAsync())
                                 {
                                     CommonDialog errorDlg = new CommonDialog(CommonDialog.CommonDialogType.OKONLY, "Error", credentialSetting.CredentialVM.GetLastError());
-                                    errorDlg.Owner = Window.GetWindow(this);
+                                    if (!mainVM.IsClosedWindow)
+                                        errorDlg.Owner = Window.GetWindow(this);
                                     errorDlg.ShowDialog();
                                 }
                             }
@@ -380,6 +383,9 @@ namespace IXVEVO.SCCM.Setting
                 bool continueClosing = await ConfirmSaveDialog(oldSelectedVM);
                 if (!continueClosing)
                 {
+                    // A cancel returns before any await, so marking the click handled here keeps the
+                    // list view from selecting the clicked page.
+                    e.Handled = true;
                     return;
                 }
                 // Setting SelectedItem raises the selection handler, which checks sign-in and

@@ -14,7 +14,8 @@ namespace IXVEVO.SCCM.Setting.View
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             ListView list = value as ListView;
-            double width = list.Width;
+            // A list sized by layout has no Width (NaN), so its laid-out width is used instead.
+            double width = double.IsNaN(list.Width) ? list.ActualWidth : list.Width;
 
             GridView gridView = list.View as GridView;
             for (int i = 0; i < gridView.Columns.Count; i++)

@@ -337,11 +337,6 @@ namespace IXVEVO.SCCM.Setting.ViewModel
                         // Only the first entry of the returned list is used; any further entries
                         // are ignored.
                         _OldSmtpSettings = list[0];
-                        // The count is taken before empty recipients are removed. If any were
-                        // removed, i never reaches count, so no separator is skipped and the
-                        // joined string ends with a trailing comma.
-                        int count = _OldSmtpSettings.recipients.Count;
-                        int i = 0;
 
                         //Remove empty recipient;
                         var emptyRecipents = _OldSmtpSettings.recipients.Where(l => string.IsNullOrEmpty(l)).ToList();
@@ -350,6 +345,11 @@ namespace IXVEVO.SCCM.Setting.ViewModel
                             {
                                 _OldSmtpSettings.recipients.Remove(recipient);
                             }
+
+                        // Counted after the empty recipients are removed, so no separator follows
+                        // the last one.
+                        int count = _OldSmtpSettings.recipients.Count;
+                        int i = 0;
 
                         if (count > 0)
                         {
@@ -478,14 +478,14 @@ namespace IXVEVO.SCCM.Setting.ViewModel
                 foreach (var todel in empty)
                     temp.Remove(todel);
 
-            // Recipients are compared as a set ignoring order. With duplicates, "a,a" against a
-            // stored "a,b" has equal counts but still reports a change because "b" is missing.
+            // Recipients are compared ignoring order. With equal counts, each stored name must occur
+            // as often in the input, so "a,b" against a stored "a,a" reports a change.
             if (_OldSmtpSettings.recipients.Count != temp.Count)
                 return true;
 
             foreach (var recip in _OldSmtpSettings.recipients)
             {
-                if (temp.Where(l => l == recip).Count() == 0)
+                if (temp.Where(l => l == recip).Count() != _OldSmtpSettings.recipients.Where(l => l == recip).Count())
                     return true;
             }
             return false;

@@ -327,6 +327,7 @@ namespace IXVEVO.SCCM.Setting.ViewModel
 
 
                     requestStream.Result.Write(bytes, 0, bytes.Length);
+                    requestStream.Result.Close();
 
                     Logger.W("[TestConnectionHPSM] Test connection requested by siginout api");
                     // A non-error reply also counts as success and falls through to the return
@@ -340,6 +341,7 @@ namespace IXVEVO.SCCM.Setting.ViewModel
                 catch (WebException e)
                 {
                     HttpWebResponse wresponse = e.Response as HttpWebResponse;
+                    response = wresponse;
                     if (wresponse != null)
                     {
                         Logger.W("[TestConnectionHPSM] Test connection response - {0}", wresponse.StatusCode);
@@ -463,11 +465,9 @@ namespace IXVEVO.SCCM.Setting.ViewModel
                     var task = HPSMManager.Instance.isAuthenticated(HPSMInfo.Instance.HPSM_URL);
                     task.Wait();
                     bool isLoggedin = task.Result;
-                    // The button field is written directly, so no change notification is raised
-                    // for IsEnableSignOutButton here.
                     _Dispatcher.Invoke(new Action(() =>
                     {
-                        _IsEnableSignOutButton = isLoggedin;
+                        IsEnableSignOutButton = isLoggedin;
                         SM_LOGINID = "Not logged in";
                     }));
                     return (!isLoggedin);
@@ -491,7 +491,7 @@ namespace IXVEVO.SCCM.Setting.ViewModel
                     bool isLoggedin = task.Result;
                     _Dispatcher.Invoke(new Action(() =>
                     {
-                        _IsEnableSignOutButton = isLoggedin;
+                        IsEnableSignOutButton = isLoggedin;
                         SM_LOGINID = "Not logged in";
                     }));
                     return (!isLoggedin);

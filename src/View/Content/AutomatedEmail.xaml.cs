@@ -58,6 +58,7 @@ namespace IXVEVO.SCCM.Setting.View.Content
 
             // Each handler added on Loaded is removed here, so repeated load and unload cycles do
             // not stack duplicates.
+            vm.PasswordChanged -= PasswordChange_Notified;
             Validation.RemoveErrorHandler(TextBox_Server, vm.OnValidationError);
             Validation.RemoveErrorHandler(TextBox_Port, vm.OnValidationError);
             Validation.RemoveErrorHandler(TextBox_Username, vm.OnValidationErrorWithEnableDisable);
