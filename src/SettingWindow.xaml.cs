@@ -392,15 +392,15 @@ namespace IXVEVO.SCCM.Setting
                 // loads the clicked page.
                 if (ctrl.DataContext is GeneralSettingVM)
                 {
-                    ui_ListViewMenu.SelectedItem = (ctrl.DataContext as GeneralSettingVM);
+                    ui_ListViewMenu.SelectedItem = nodeItem;
                 }
                 else if (ctrl.DataContext is AutomatedEmailVM)
                 {
-                    ui_ListViewMenu.SelectedItem = (ctrl.DataContext as AutomatedEmailVM);
+                    ui_ListViewMenu.SelectedItem = nodeItem;
                 }
                 else if (ctrl.DataContext is GlobalCredentialSettingVM)
                 {
-                    ui_ListViewMenu.SelectedItem = (ctrl.DataContext as GlobalCredentialSettingVM);
+                    ui_ListViewMenu.SelectedItem = nodeItem;
                 }
             }
         }

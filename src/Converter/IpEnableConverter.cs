@@ -10,7 +10,7 @@ namespace IXVEVO.SCCM.Setting.Converter
         {
             // value[0] is the typed address and value[1] the saved one; both must be strings or
             // they count as null.
-            String strIp = value[0] as String; ;
+            String strIp = value[0] as String;
             String strOldIpAddress= value[1] as String;
 
 

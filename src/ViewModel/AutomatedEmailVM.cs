@@ -215,10 +215,7 @@ namespace IXVEVO.SCCM.Setting.ViewModel
         {
             get
             {
-                var changed = SettingChanged();
-                var validateds = AllSettingValidated();
-
-                return changed && validateds;
+                return SettingChanged() && AllSettingValidated();
             }
         }
 
@@ -229,10 +226,7 @@ namespace IXVEVO.SCCM.Setting.ViewModel
         {
             get
             {
-                var validateds = AllSettingValidated();
-                var inputed = AddDataInputted();
-
-                return validateds && inputed;
+                return AllSettingValidated() && AddDataInputted();
             }
         }
 

@@ -340,15 +340,14 @@ namespace IXVEVO.SCCM.Setting.ViewModel
                 }
                 catch (WebException e)
                 {
-                    HttpWebResponse wresponse = e.Response as HttpWebResponse;
-                    response = wresponse;
-                    if (wresponse != null)
+                    response = e.Response as HttpWebResponse;
+                    if (response != null)
                     {
-                        Logger.W("[TestConnectionHPSM] Test connection response - {0}", wresponse.StatusCode);
+                        Logger.W("[TestConnectionHPSM] Test connection response - {0}", response.StatusCode);
 
                         // Only an HTTP 401 reply counts as success; other status codes, and
                         // failures with no HTTP reply, report failure.
-                        if (wresponse.StatusCode == HttpStatusCode.Unauthorized)
+                        if (response.StatusCode == HttpStatusCode.Unauthorized)
                         {
                             this.TestStatus = true;
                             return true;
@@ -414,7 +413,7 @@ namespace IXVEVO.SCCM.Setting.ViewModel
             return Task<string>.Factory.StartNew(() =>
             {
                 SMSProvider sMSProvider = new SMSProvider();
-                string hpsmIp =("");
+                string hpsmIp = "";
                 try
                 {
                     sMSProvider.GetSMSProviderInfo();
@@ -423,7 +422,6 @@ namespace IXVEVO.SCCM.Setting.ViewModel
                 }
                 catch (Exception e)
                 {
-                    String rt = e.Message;
                     Exception ex = e;
 
                     while (ex.InnerException != null)

@@ -576,9 +576,7 @@ namespace IXVEVO.SCCM.Setting.View.Content
             // boxes are refilled and the dialog is shown.
             vmbase.IsAyncOperationRunning = true;
 
-            var bRes = await vmbase.CredentialVM.SetGlobalCredentialSetting();
-
-            var bSuccces = bRes;
+            var bSuccces = await vmbase.CredentialVM.SetGlobalCredentialSetting();
 
             if (bSuccces)
             {
