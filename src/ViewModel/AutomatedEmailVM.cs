@@ -226,7 +226,7 @@ namespace IXVEVO.SCCM.Setting.ViewModel
         {
             get
             {
-                return AllSettingValidated() && AddDataInputted();
+                return AllSettingValidated() && AllDataInputted();
             }
         }
 
@@ -509,7 +509,7 @@ namespace IXVEVO.SCCM.Setting.ViewModel
         /// Checks only that required fields are non-empty. Their format is left to the validation
         /// error lists.
         /// </summary>
-        public bool AddDataInputted()
+        public bool AllDataInputted()
         {
             if (string.IsNullOrEmpty(Server))
                 return false;
@@ -564,33 +564,33 @@ namespace IXVEVO.SCCM.Setting.ViewModel
                 {
                     //This object is only used for verification.
                     //userCredentials will not be overwritted by the following code.
-                    SmtpSettings _toBeVerified = DeepClone.Copy(_SmtpSettings);
+                    SmtpSettings toBeVerified = DeepClone.Copy(_SmtpSettings);
 
                     //Remove empty recipient;
-                    var emptyRecipents = _toBeVerified.recipients.Where(l => string.IsNullOrEmpty(l)).ToList();
+                    var emptyRecipents = toBeVerified.recipients.Where(l => string.IsNullOrEmpty(l)).ToList();
                     if (emptyRecipents.Count > 0)
                         foreach (var recipient in emptyRecipents)
                         {
-                            _toBeVerified.recipients.Remove(recipient);
+                            toBeVerified.recipients.Remove(recipient);
                         }
 
                     // With default credentials, blank credentials are sent on the copy, while the
                     // user's entered values stay in the form.
-                    if (_toBeVerified.useDefaultCredentials)
+                    if (toBeVerified.useDefaultCredentials)
                     {
-                        _toBeVerified.username = "";
-                        _toBeVerified.password = "";
-                        _toBeVerified.domain = "";
+                        toBeVerified.username = "";
+                        toBeVerified.password = "";
+                        toBeVerified.domain = "";
                     }
 
                     // An empty Port leaves the last parsed value in _SmtpSettings, so either
                     // condition falls back to 25.
-                    if (String.IsNullOrEmpty(Port) || _toBeVerified.port == 0)
+                    if (String.IsNullOrEmpty(Port) || toBeVerified.port == 0)
                     {
-                        _toBeVerified.port = 25;
+                        toBeVerified.port = 25;
                     }
                     
-                    var task = HPSMManager.Instance.VerifySMTPBeforeConfiguration(_toBeVerified);
+                    var task = HPSMManager.Instance.VerifySMTPBeforeConfiguration(toBeVerified);
                     task.Wait();
                     var result = task.Result;
                     if (result != null)

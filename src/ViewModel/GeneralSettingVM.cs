@@ -27,7 +27,7 @@ namespace IXVEVO.SCCM.Setting.ViewModel
     public class GeneralSettingVM : MainViewVM
     {
         private string _SM_URL = "";
-        private string SM_URL_Org;
+        private string _SM_URL_ORG;
         private string _SM_LOGINID = "";
         private bool _IsSaveButtonEnable;
         private bool _IsAyncTestConnectionRunning;
@@ -41,7 +41,7 @@ namespace IXVEVO.SCCM.Setting.ViewModel
         private ObservableCollection<ValidationError> _ValidationErrors = new ObservableCollection<ValidationError>();
 
         public string SM_URL_ORG
-        { get { return SM_URL_Org; } set { SM_URL_Org = value; } }
+        { get { return _SM_URL_ORG; } set { _SM_URL_ORG = value; } }
 
         /// <summary>
         /// Setting the address hides the previous test result, enables testing only for a non-empty
@@ -204,7 +204,7 @@ namespace IXVEVO.SCCM.Setting.ViewModel
         {
             // Keeps the loaded address as the saved original so that save stays disabled until the
             // user edits it.
-            this.SM_URL = SM_URL_Org = ApplicationDataManager.Instance.HPSM_Server_URL;
+            this.SM_URL = _SM_URL_ORG = ApplicationDataManager.Instance.HPSM_Server_URL;
             this.SM_LOGINID = ApplicationDataManager.Instance.HPSM_Username;
             string token = ApplicationDataManager.Instance.HPSM_Token;
 

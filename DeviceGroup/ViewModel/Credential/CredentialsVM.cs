@@ -29,7 +29,7 @@ namespace IXVEVO.SCCM.DeviceGroup.ViewModel.Credential
         public PJLCredential PJLCredential { get; } = new PJLCredential();
         public BootLoaderCredential BootLoaderCredential { get; } = new BootLoaderCredential();
 
-        private readonly CredentialBase[] All;
+        private readonly CredentialBase[] allCredentials;
 
         /// <summary>
         /// Must be built on the UI thread: loaded values are written back through its dispatcher.
@@ -37,12 +37,12 @@ namespace IXVEVO.SCCM.DeviceGroup.ViewModel.Credential
         public CredentialsVM()
         {
             _Dispatcher = Dispatcher.CurrentDispatcher;
-            All = new CredentialBase[]
+            allCredentials = new CredentialBase[]
             {
                 SnmpV1ReadCredential, SnmpV1ReadWriteCredential, SnmpV3Credential, EWSCredential,
                 FileSystemCredential, PJLCredential, BootLoaderCredential
             };
-            foreach (var credential in All)
+            foreach (var credential in allCredentials)
                 credential.PropertyChanged += (s, e) => OnPropertyChanged(MemberInfoGetting.GetMemberName(() => IsSaveButtonEnalbed));
         }
 
@@ -55,12 +55,12 @@ namespace IXVEVO.SCCM.DeviceGroup.ViewModel.Credential
 
         public bool AllSettingValidated()
         {
-            return All.All(c => c.IsValid);
+            return allCredentials.All(c => c.IsValid);
         }
 
         public bool AllEmptyValueOK()
         {
-            return All.All(c => c.IsFilled);
+            return allCredentials.All(c => c.IsFilled);
         }
 
         public string GetLastError()
@@ -73,7 +73,7 @@ namespace IXVEVO.SCCM.DeviceGroup.ViewModel.Credential
         private GlobalCredentials Build()
         {
             var settings = new GlobalCredentials();
-            foreach (var credential in All)
+            foreach (var credential in allCredentials)
                 credential.Store(settings);
             return settings;
         }
@@ -88,7 +88,7 @@ namespace IXVEVO.SCCM.DeviceGroup.ViewModel.Credential
                     task.Wait();
                     _Dispatcher.Invoke(() =>
                     {
-                        foreach (var credential in All)
+                        foreach (var credential in allCredentials)
                             credential.Load(task.Result);
                         loadedSettings = JsonConvert.SerializeObject(Build());
                         OnPropertyChanged(MemberInfoGetting.GetMemberName(() => IsSaveButtonEnalbed));
