@@ -390,15 +390,7 @@ namespace IXVEVO.SCCM.Setting
                 }
                 // Setting SelectedItem raises the selection handler, which checks sign-in and
                 // loads the clicked page.
-                if (ctrl.DataContext is GeneralSettingVM)
-                {
-                    ui_ListViewMenu.SelectedItem = nodeItem;
-                }
-                else if (ctrl.DataContext is AutomatedEmailVM)
-                {
-                    ui_ListViewMenu.SelectedItem = nodeItem;
-                }
-                else if (ctrl.DataContext is GlobalCredentialSettingVM)
+                if (nodeItem is GeneralSettingVM || nodeItem is AutomatedEmailVM || nodeItem is GlobalCredentialSettingVM)
                 {
                     ui_ListViewMenu.SelectedItem = nodeItem;
                 }
